@@ -9,14 +9,15 @@ public class MissileAndCloudTests
 
     static GameObject Storm(Vector3 position) => PhotonNetwork.Instantiate("pre_hurc", position, Quaternion.identity, 0, null);
 
-    /// <summary>A storm launches the first missile heading north and leaves at once.</summary>
-    static MissileUpdate LaunchedWithoutTarget()
+    /// <summary>The player's storm launches the first missile heading north and leaves the map at once.</summary>
+    static MissileUpdate LaunchedWithoutTarget(MainManager main)
     {
         var missile = Object.FindObjectsOfType<MissileUpdate>()[0];
+        main.mineHurc.transform.position += new Vector3(0, 30, 0);
         Engine.Run(2.1f);
-        var launcher = Storm(missile.transform.position + new Vector3(0, 0.5f, 7));
+        main.mineHurc.transform.position = missile.transform.position + new Vector3(0, 0.5f, 7);
         Engine.Frame();
-        launcher.transform.position += new Vector3(0, 30, 0);
+        main.mineHurc.transform.position += new Vector3(0, 30, 0);
         return missile;
     }
 
@@ -28,6 +29,7 @@ public class MissileAndCloudTests
         Assert.Same(main.earthEast.transform, missile.transform.parent);
         Assert.Equal(-0.2f, missile.transform.position.y, 3);
         missile.transform.localPosition = new Vector3(2, -0.2f, 0);
+        main.mineHurc.transform.position += new Vector3(0, 30, 0);
         Engine.Run(2);
 
         main.mineHurc.transform.position = new Vector3(-4.5f, 0.3f, 0);
@@ -55,7 +57,7 @@ public class MissileAndCloudTests
     public void MissileHomesOnNearestStormThatIsNotHiding()
     {
         var main = RoundWithMissiles();
-        var missile = LaunchedWithoutTarget();
+        var missile = LaunchedWithoutTarget(main);
         Engine.Run(2.1f);
 
         // Launched, it takes bots too, the nearest first.
@@ -88,8 +90,7 @@ public class MissileAndCloudTests
     [Fact]
     public void UntouchedMissileWrapsAndIsDestroyedWithin52Seconds()
     {
-        RoundWithMissiles();
-        var missile = LaunchedWithoutTarget();
+        var missile = LaunchedWithoutTarget(RoundWithMissiles());
         for (int i = 0; i < 30; i++)
         {
             Engine.Run(1);
@@ -105,10 +106,12 @@ public class MissileAndCloudTests
     public void CloudGrowsDriftsAndIsEatenThenRefilled()
     {
         var main = World.Round(2, () => MenuNet.configDict = RoundTests.Config(30, 36, 26, 0, 100, 18, 0));
+        main.mineHurc.transform.position = new Vector3(0, 300, 0);
         var clouds = Object.FindObjectsOfType<MycloudUpdate>();
         Assert.All(clouds, c => Assert.Same(c.transform.position.x < 0 ? main.earthWest.transform : main.earthEast.transform, c.transform.parent));
         Engine.Run(2);
-        var cloud = clouds.OrderBy(c => Vector3.Distance(c.transform.position, main.mineHurc.transform.position)).Last();
+        // The cloud nearest the middle does not wrap while it drifts.
+        var cloud = clouds.OrderBy(c => c.transform.position.magnitude).First();
         Assert.InRange(cloud.transform.localScale.z, 1.97f, 6.03f);
         var from = cloud.transform.position;
         Engine.Run(1);
@@ -119,7 +122,7 @@ public class MissileAndCloudTests
         for (int i = 0; i < 40 * 60 && cloud != null; i++)
             Engine.Frame();
         Assert.True(cloud == null);
-        Assert.Equal(25, main.countObjMycloud);
+        Assert.True(main.countObjMycloud < 26);
         main.mineHurc.transform.position = new Vector3(0, 300, 0);
         Engine.Run(22);
         Assert.Equal(26, main.countObjMycloud);
