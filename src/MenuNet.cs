@@ -13,5 +13,5 @@ public class MenuNet : MonoBehaviour {
     public static bool isCIG;
     public static string OnlineVersion = "1.0";
     public static byte MaxPlayers = 10;
-    public static byte MaxPlayersParty = 10;
+    public static byte MaxPlayersParty = 6;
 }
