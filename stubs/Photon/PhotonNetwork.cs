@@ -88,7 +88,6 @@ public class PhotonView : MonoBehaviour
 {
     /// <summary>The player that instantiated it; null for a scene object, which the master client controls.</summary>
     public PhotonPlayer owner { get; internal set; }
-    public object[] instantiationData { get; internal set; }
     public bool isMine => owner == null ? PhotonNetwork.isMasterClient : owner == PhotonNetwork.player;
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
@@ -182,20 +181,17 @@ public static class PhotonNetwork
     public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) =>
-        Spawn(prefabName, position, rotation, data, player);
+        Spawn(prefabName, position, rotation, player);
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) =>
-        Spawn(prefabName, position, rotation, data, null);
+        Spawn(prefabName, position, rotation, null);
 
-    static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, object[] data, PhotonPlayer owner)
+    static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, PhotonPlayer owner)
     {
         var spawned = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefabName), position, rotation);
         var view = spawned.GetComponent<PhotonView>();
         if (view != null)
-        {
             view.owner = owner;
-            view.instantiationData = data;
-        }
         return spawned;
     }
 

@@ -121,7 +121,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public string tag => gameObject.tag;
-        internal override bool isDestroyed => destroyed || gameObject.destroyed;
+        internal override bool isDestroyed => gameObject.destroyed;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
