@@ -127,8 +127,10 @@ public class MycloudUpdate : MonoBehaviour {
                 if (!isFarFromMe) {
                     GetComponent<MeshRenderer>().enabled = false;
                     // The collider is turned off along with the renderer, so clouds out of range
-                    // cannot be absorbed.
+                    // cannot be absorbed. A disabled collider gets no exit events, and turning it
+                    // on again sends enter events anew, so the storms over it are dropped here.
                     GetComponent<MeshCollider>().enabled = false;
+                    this.hurcList.Clear ();
                     isFarFromMe = true;
                 }
             }

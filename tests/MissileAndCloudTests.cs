@@ -149,6 +149,27 @@ public class MissileAndCloudTests
     }
 
     [Fact]
+    public void CloudShownAgainIsNotEatenByAStormThatLeft()
+    {
+        var main = World.Round(2, () => MenuNet.configDict = RoundTests.Config(30, 36, 26, 0, 100, 18, 0));
+        Engine.Run(2);
+        var cloud = Object.FindObjectsOfType<MycloudUpdate>()[0].transform;
+        var eater = main.mineHurc;
+        eater.transform.position = cloud.position;
+        Engine.Frame();
+        // The player's new storm starts far away, so the cloud hides, then comes near and shows it again.
+        var player = Storm(cloud.position + new Vector3(0, 300, 0));
+        Engine.Run(0.1f);
+        player.transform.position = cloud.position + new Vector3(0, 10, 0);
+        Engine.Frame();
+        eater.transform.position = new Vector3(0, 300, 0);
+        Engine.Frame();
+        float z = cloud.localScale.z;
+        Engine.Run(1);
+        Assert.Equal(z, cloud.localScale.z);
+    }
+
+    [Fact]
     public void FarAwayMissilesAndCloudsHide()
     {
         var main = RoundWithMissiles();
