@@ -352,7 +352,12 @@ public class MainManager : Photon.PunBehaviour
                 // items may appear.
                 for (int j = 0; j < landBC.Length; j++)
                 {
-                    if (landBC[j].bounds.Contains(mypos))
+                    // Shifts a copy of each land box by the earth's x offset, as checkStuff does.
+                    Bounds bds = landBC[j].bounds;
+                    Vector3 center = bds.center;
+                    center.x -= earth.transform.position.x;
+                    bds.center = center;
+                    if (bds.Contains(mypos))
                     {
                         isInLand = true;
                         break;
@@ -954,7 +959,7 @@ public class MainManager : Photon.PunBehaviour
                     for (int j = 0; j < landBC.Length; j++)
                     {
                         // Shifts a copy of each land box by the earth's x offset before testing.
-                        // This keeps refill debris off land on a moved earth, unlike the first
+                        // This keeps refill debris off land on a moved earth, as in the first
                         // spawn in Awake.
                         Bounds bds = landBC[j].bounds;
                         Vector3 center = bds.center;
