@@ -132,7 +132,7 @@ public class MissileUpdate : MonoBehaviour {
             if (this.angleX >= 90f) {
                 tempRoate.x = 90f;
             } else {
-                this.angleX += 8;
+                this.angleX = Mathf.Min (this.angleX + 8, 90f);
                 tempRoate.x = this.angleX;
             }
             this.transform.rotation = Quaternion.Euler (tempRoate);
