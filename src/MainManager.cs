@@ -295,11 +295,11 @@ public class MainManager : Photon.PunBehaviour
             {
                 // Instantiation data: a random int from 2 to 6 and whether the spawn is in the z ≥
                 // 0 half.
-                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.Euler(0, 0, 0), 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
+                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
             }
             else
             {
-                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.Euler(0, 0, 0), 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
+                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
             }
             Camera.main.GetComponent<CameraFollow>().MyHurc = hurcObj;
 
@@ -509,7 +509,7 @@ public class MainManager : Photon.PunBehaviour
         for (int i = 0; i < 10; i++)
         {
             yield return new WaitForSeconds(0.01f);
-            leftTips.transform.localScale = Vector3.Lerp(leftTips.transform.localScale, new Vector3(1, 1, 1), 0.5f);
+            leftTips.transform.localScale = Vector3.Lerp(leftTips.transform.localScale, Vector3.one, 0.5f);
         }
         for (int i = 0; i < 100; i++)
         {
@@ -668,13 +668,13 @@ public class MainManager : Photon.PunBehaviour
                 {
                     if (hurc.windSpeed - ((zheiFS - 1) / 3) > 499)
                     {
-                        hurc.setWindSpeed(29f);
+                        hurc.setWindSpeed(HurcUpdate.HURC_WINDS_MIN);
                         hurc.addWindSpeed(0.1f);
                     }
                 }
                 else if (hurc.windSpeed - ((zheiFS - 1) / 3) > 4999)
                 {
-                    hurc.setWindSpeed(29f);
+                    hurc.setWindSpeed(HurcUpdate.HURC_WINDS_MIN);
                     hurc.addWindSpeed(0.1f);
                 }
 
