@@ -226,11 +226,11 @@ public class MainManager : Photon.PunBehaviour
             }
         }
 
-        isFirstPlay = (System.Convert.ToBoolean(PlayerPrefs.GetInt("hurc_prefs_firstplay", 1)));
-        isFirstPlayLand = (System.Convert.ToBoolean(PlayerPrefs.GetInt("hurc_prefs_firstplay_land", 1)));
+        isFirstPlay = System.Convert.ToBoolean(PlayerPrefs.GetInt("hurc_prefs_firstplay", 1));
+        isFirstPlayLand = System.Convert.ToBoolean(PlayerPrefs.GetInt("hurc_prefs_firstplay_land", 1));
 
-        textCoin.GetComponent<Text>().text = (coinNum).ToString();
-        textScore.GetComponent<Text>().text = (scoreNum).ToString();
+        textCoin.GetComponent<Text>().text = coinNum.ToString();
+        textScore.GetComponent<Text>().text = scoreNum.ToString();
 
         GameObject.Find("/MainCanvas/Text_coin").GetComponent<Text>().text = LocalizationManager.instance.GetLocalizedValue("uicoin");
         GameObject.Find("/MainCanvas/Text_score").GetComponent<Text>().text = LocalizationManager.instance.GetLocalizedValue("uiscore");
@@ -256,9 +256,7 @@ public class MainManager : Photon.PunBehaviour
             Vector3 mypos;
 
             // Range(0, 8) on ints excludes 8, so the default branch never runs.
-            int mypos_switch = UnityEngine.Random.Range(0, 8);
-
-            switch (mypos_switch)
+            switch (UnityEngine.Random.Range(0, 8))
             {
                 case 0:
                     mypos = new Vector3(UnityEngine.Random.Range(-HalfEarthWidth, -46f), 0.3f, UnityEngine.Random.Range(-LimitEarthHeight, 11));
@@ -295,11 +293,11 @@ public class MainManager : Photon.PunBehaviour
             {
                 // Instantiation data: a random int from 2 to 6 and whether the spawn is in the z ≥
                 // 0 half.
-                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
+                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 });
             }
             else
             {
-                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 ? true : false });
+                hurcObj = PhotonNetwork.Instantiate("pre_hurc", mypos, Quaternion.identity, 0, new object[] { UnityEngine.Random.Range(2, 7), mypos.z >= 0 });
             }
             Camera.main.GetComponent<CameraFollow>().MyHurc = hurcObj;
 
@@ -604,7 +602,7 @@ public class MainManager : Photon.PunBehaviour
     public void addCoin(int val)
     {
         coinNum = coinNum + val;
-        textCoin.GetComponent<Text>().text = (coinNum).ToString();
+        textCoin.GetComponent<Text>().text = coinNum.ToString();
         PlayerPrefs.SetInt("hurc_prefs_coin", coinNum);
     }
 
@@ -626,7 +624,7 @@ public class MainManager : Photon.PunBehaviour
 
         roundScore += val;
 
-        textScore.GetComponent<Text>().text = (scoreNum).ToString();
+        textScore.GetComponent<Text>().text = scoreNum.ToString();
         PlayerPrefs.SetInt("hurc_prefs_score", scoreNum);
     }
 

@@ -92,8 +92,7 @@ public class MissileUpdate : MonoBehaviour {
                         i--;
                     } else if (!tempHurcUpdate.isSkillHide) {
                         Vector3 tmpMoveDirection = ((GameObject)this.hurcList [i]).transform.position - this.transform.position;
-                        float tmpMagnitude = tmpMoveDirection.magnitude;
-                        this.moveDirection = tmpMoveDirection / tmpMagnitude;
+                        this.moveDirection = tmpMoveDirection / tmpMoveDirection.magnitude;
                         // Below 0.6 the missile climbs toward cruise height. At or above it, it
                         // flies level.
                         if (this.transform.position.y < 0.6f) {
@@ -101,8 +100,7 @@ public class MissileUpdate : MonoBehaviour {
                         } else {
                             this.moveDirection.y = 0f;
                         }
-                        Quaternion want = Quaternion.LookRotation (((GameObject)this.hurcList [i]).transform.position - this.transform.position);
-                        Vector3 wantEuler = want.eulerAngles;
+                        Vector3 wantEuler = Quaternion.LookRotation (((GameObject)this.hurcList [i]).transform.position - this.transform.position).eulerAngles;
                         Vector3 oldEuler = this.transform.rotation.eulerAngles;
                         // For the first 2 s the launch pitch-up below sets x. After that the nose
                         // is held at 90 degrees.
@@ -148,11 +146,9 @@ public class MissileUpdate : MonoBehaviour {
         if (this.moveDirection == Vector3.zero) {
             if (this.mainManager.mineHurc != null) {
                 Vector3 tmpMoveDirection = this.mainManager.mineHurc.transform.position - this.transform.position;
-                float tmpMagnitude = tmpMoveDirection.magnitude;
-                this.moveDirection = tmpMoveDirection / tmpMagnitude;
+                this.moveDirection = tmpMoveDirection / tmpMoveDirection.magnitude;
                 this.moveDirection.y = 0f;
-                Quaternion want = Quaternion.LookRotation (this.mainManager.mineHurc.transform.position - this.transform.position);
-                Vector3 wantEuler = want.eulerAngles;
+                Vector3 wantEuler = Quaternion.LookRotation (this.mainManager.mineHurc.transform.position - this.transform.position).eulerAngles;
                 wantEuler.x = 90f;
                 this.transform.rotation = Quaternion.Euler (wantEuler);
             }
