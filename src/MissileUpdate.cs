@@ -100,7 +100,7 @@ public class MissileUpdate : MonoBehaviour {
                         } else {
                             this.moveDirection.y = 0f;
                         }
-                        Vector3 wantEuler = Quaternion.LookRotation (((GameObject)this.hurcList [i]).transform.position - this.transform.position).eulerAngles;
+                        Vector3 wantEuler = Quaternion.LookRotation (tmpMoveDirection).eulerAngles;
                         Vector3 oldEuler = this.transform.rotation.eulerAngles;
                         // For the first 2 s the launch pitch-up below sets x. After that the nose
                         // is held at 90 degrees.
@@ -148,7 +148,7 @@ public class MissileUpdate : MonoBehaviour {
                 Vector3 tmpMoveDirection = this.mainManager.mineHurc.transform.position - this.transform.position;
                 this.moveDirection = tmpMoveDirection / tmpMoveDirection.magnitude;
                 this.moveDirection.y = 0f;
-                Vector3 wantEuler = Quaternion.LookRotation (this.mainManager.mineHurc.transform.position - this.transform.position).eulerAngles;
+                Vector3 wantEuler = Quaternion.LookRotation (tmpMoveDirection).eulerAngles;
                 wantEuler.x = 90f;
                 this.transform.rotation = Quaternion.Euler (wantEuler);
             }
